@@ -263,7 +263,7 @@ namespace AppServer
             string sql = string.IsNullOrEmpty(CommandText) ? "SELECT * FROM " + ProviderName : CommandText;
             lock (conexion)
             {
-                List<string> filas = Consulta(sql, Count, Params ?? new object[0]);
+                List<string> filas = Consulta(sql, Count, Params);
                 RecsOut = filas.Count;
                 return string.Join("\n", filas);
             }
