@@ -66,11 +66,11 @@ namespace KNmHextrBD
                 obj = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj = (obj == null) ? System.DBNull.Value : obj;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException e)
             {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                obj = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj = (obj == null) ? System.DBNull.Value : obj;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -517,7 +517,7 @@ namespace KNmHextrBD
             }
         }
         /// <summary>
-        /// Retries once after a lost connection or timeout, like AS_ApplyUpdates. The input is cast
+        /// Retries once after a lost connection or timeout. The input is cast
         /// again in each handler because the variable from the try block is not in scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 using static KNmHextrBD.Tests.Servidor;
 
@@ -146,6 +148,13 @@ namespace KNmHextrBD.Tests
             Assert.Equal("1|x\n2|y", servidor.AS_GetRecords("T11", -1, out liEnviadas, 0, "", ref parametros, ref owner));
             Assert.NotEqual(DBNull.Value, servidor.AS_ApplyUpdates("T11", "3|z\n4|w|sobra", 0, out liErrores, ref owner));
             Assert.Equal(1, liErrores);
+
+            // The trigger keeps the server busy past a one-second timeout: the delta it then applies
+            // is not sent again.
+            Sql(cliente, "CREATE TRIGGER L11 AFTER INSERT ON T11 BEGIN SELECT (WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 20000000) SELECT COUNT(*) FROM c); END");
+            ((IContextChannel)typeof(KNmHextr).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente)).OperationTimeout = TimeSpan.FromSeconds(1);
+            Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("T11", "5|v", 0, out liErrores, ref owner));
+            Assert.Equal(new object[] { "1" }, Sql(cliente, "SELECT COUNT(*) FROM T11 WHERE a = '5'"));
         }
 
         [Fact]
