@@ -53,8 +53,8 @@ namespace KNmHextrBD
                 // ErrorCount is an out parameter, so the compiler requires every path that returns
                 // normally to assign it; each catch that returns does so by calling the service
                 // again.
-                obj = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj = (obj == null) ? System.DBNull.Value : obj;
+                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return (obj == null) ? System.DBNull.Value : obj;
             }
             catch (FaultException e)
             {
@@ -63,8 +63,8 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                obj = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj = (obj == null) ? System.DBNull.Value : obj;
+                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return (obj == null) ? System.DBNull.Value : obj;
             }
             catch (System.TimeoutException e)
             {
@@ -110,7 +110,7 @@ namespace KNmHextrBD
             object valorRetorno;
             try
             {
-                valorRetorno = (Object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                valorRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
                 return valorRetorno;
             }
@@ -121,14 +121,14 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                valorRetorno = (Object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                valorRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
                 return valorRetorno;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                valorRetorno = (Object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                valorRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
                 return valorRetorno;
             }
@@ -158,7 +158,7 @@ namespace KNmHextrBD
             }
             try
             {
-                return (Object)com.AS_DataRequest(ProviderName, parametros);
+                return com.AS_DataRequest(ProviderName, parametros);
             }
             catch (FaultException e)
             {
@@ -167,7 +167,7 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (Object)com.AS_DataRequest(ProviderName, parametros);
+                return com.AS_DataRequest(ProviderName, parametros);
             }
             catch (System.TimeoutException e)
             {
@@ -183,7 +183,7 @@ namespace KNmHextrBD
         {
             try
             {
-                return (Object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -192,7 +192,7 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (Object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (System.TimeoutException e)
             {
@@ -208,7 +208,7 @@ namespace KNmHextrBD
         {
             try
             {
-                return (Object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -217,7 +217,7 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (Object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -233,7 +233,7 @@ namespace KNmHextrBD
         {
             try
             {
-                return (Object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -242,7 +242,7 @@ namespace KNmHextrBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (Object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -391,7 +391,7 @@ namespace KNmHextrBD
         {
             try
             {
-                return (DateTime)com.BuscarFechaServidor();
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -471,8 +471,7 @@ namespace KNmHextrBD
             try
             {
                 object[] parametro = (object[])pDataIN;
-                int valRetorno = com.GenerarRMT(parametro);
-                return valRetorno;
+                return com.GenerarRMT(parametro);
             }
             catch (FaultException e)
             {
@@ -496,7 +495,7 @@ namespace KNmHextrBD
             object[] parametro;
             try
             {
-                parametro = ((object[])pDataIN);
+                parametro = (object[])pDataIN;
                 com.AsignaEmpresa(parametro);
             }
             catch (FaultException e)
@@ -570,7 +569,7 @@ namespace KNmHextrBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            com = (ServiceReference.IKNmHextrWCF)new ServiceWrapper<ServiceReference.IKNmHextrWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmHextrWCF>(valueA, valueB).Channel;
         }
         #endregion
         /// <summary>
