@@ -22,11 +22,11 @@ namespace KNmHextrBD
         private object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// Kept from the last Set_Appserver so InicializaServer can rebuild the channel with the
-        /// same two values.
+        /// Server host name and TCP port, kept from the last Set_Appserver so InicializaServer can
+        /// rebuild the channel with them.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Puerto;
         #endregion
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace KNmHextrBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             // When a re-login fails with a lost connection or timeout, ProgramLogin returns 0
             // instead of throwing, so the caller goes on to retry on the new channel.
             if (ProgramLogin(g_data_in, out  g_data_out, out g_Txterror) == 1)
@@ -560,14 +560,15 @@ namespace KNmHextrBD
         }
         #region Implementacion Set_AppServer
         /// <summary>
-        /// The two values are passed straight to ServiceWrapper to open the channel. They are
+        /// The server's host name (valueA) and TCP port (valueB) are passed straight to
+        /// ServiceWrapper to open the channel. They are
         /// stored so InicializaServer can reopen it later. The old channel is replaced without
         /// being closed.
         /// </summary>
         public  void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = valueA;
+            g_Puerto = valueB;
 
             com = new ServiceWrapper<ServiceReference.IKNmHextrWCF>(valueA, valueB).Channel;
         }
