@@ -305,19 +305,15 @@ namespace KNmHextrBD
             }
             catch (System.ServiceModel.CommunicationException e)
             { 
-                #region
                 p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
-                #endregion
             }
             catch (System.TimeoutException e)
             {
-                #region 
                 p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
-                #endregion
             }
             catch (Exception e)
             {
@@ -544,14 +540,12 @@ namespace KNmHextrBD
             }
             catch (System.TimeoutException)
             { 
-                #region
                 InicializaServer();
                 object[] pDataOUT1;
                 object[] parametro = (Object[])pDataIN;
                 int liValorRetorno = com.EjecutarSQL(parametro, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return liValorRetorno;
-                #endregion
             }
             catch (Exception e)
             {
